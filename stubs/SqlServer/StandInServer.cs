@@ -273,7 +273,7 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// Converts a parameter's text to its declared type as SQL Server does: nvarchar(n) keeps n
-        /// characters, bit takes True, False, 1 or 0, int takes a whole number.
+        /// characters, bit takes True, False, 1 or 0.
         /// </summary>
         static object Convert(string value, string type)
         {
@@ -288,13 +288,12 @@ namespace SqlServerStandIn
             string text = value.Trim().ToLowerInvariant();
             if (declared == "bit" && (text == "true" || text == "1")) return 1L;
             if (declared == "bit" && (text == "false" || text == "0")) return 0L;
-            if (declared == "int" && int.TryParse(text, out int number)) return (long)number;
             throw new ServerError(8114, "Error converting data type nvarchar to " + declared + ".");
         }
 
         /// <summary>
-        /// Writes one result set. Column types come from the table's declared types: bit and int
-        /// as such, any other as nvarchar.
+        /// Writes one result set. Column types come from the table's declared types: bit as such,
+        /// any other as nvarchar.
         /// </summary>
         static void Results(BinaryWriter w, SqliteDataReader reader)
         {
@@ -307,7 +306,6 @@ namespace SqlServerStandIn
                 w.Write(0); // user type
                 w.Write((ushort)0x0001); // nullable
                 if (types[i] == "bit") w.Write(new byte[] { 0x68, 1 });
-                else if (types[i] == "int") w.Write(new byte[] { 0x26, 4 });
                 else
                 {
                     w.Write((byte)0xE7);
@@ -327,11 +325,6 @@ namespace SqlServerStandIn
                     {
                         w.Write((byte)(isNull ? 0 : 1));
                         if (!isNull) w.Write((byte)(reader.GetInt64(i) != 0 ? 1 : 0));
-                    }
-                    else if (types[i] == "int")
-                    {
-                        w.Write((byte)(isNull ? 0 : 4));
-                        if (!isNull) w.Write(reader.GetInt32(i));
                     }
                     else if (isNull) w.Write((ushort)0xFFFF);
                     else
