@@ -83,9 +83,9 @@ namespace DevExpress.XtraPivotGrid {
         /// <summary>
         /// Every property below follows one pattern. Its name is its resource key with each dot
         /// replaced by an underscore, and its getter looks the key up again on every read, so a
-        /// changed Culture shows up on the next read. The properties follow the ordinal order of
-        /// their keys. Because "Data" sorts before any later prefix, the summary display type
-        /// entries come first.
+        /// changed Culture shows up on the next read. The properties follow the order of their keys,
+        /// compared without regard to case. Because "Data" sorts before any later prefix, the summary
+        /// display type entries come first.
         /// </summary>
         internal static string DevExpress_Data_PivotGrid_PivotSummaryDisplayType_AbsoluteVariation {
             get {

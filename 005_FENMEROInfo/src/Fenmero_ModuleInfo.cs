@@ -3,7 +3,7 @@ using System;
 namespace FENMERO.Info
 {
     /// <summary>
-    /// 表Wts_Module的信息类
+    /// 表Fenmero_Module的信息类
     /// </summary>
     [Serializable]
     public class Fenmero_ModuleInfo
@@ -84,7 +84,7 @@ namespace FENMERO.Info
     }
 
     /// <summary>
-    /// 表Wts_Module的字段,属性集
+    /// 表Fenmero_Module的字段,属性集
     /// </summary>
     public class Fenmero_ModuleCols
     {
