@@ -7,7 +7,7 @@ using Xunit;
 namespace FENMERO.Tests
 {
     /// <summary>
-    /// Job 8: every getter of PropertyNamesRes gives the text of its key.
+    /// Every getter of PropertyNamesRes gives the text of its key.
     /// </summary>
     public class PropertyNamesResTests
     {

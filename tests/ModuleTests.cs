@@ -32,10 +32,10 @@ namespace FENMERO.Tests
     }
 
     /// <summary>
-    /// Jobs 1 to 7, from the facade or the rule class as a front end starts them. Each test uses
-    /// ModuleIDs of its own, since all share one database.
+    /// Start-up and the module calls, from the facade or the rule class as a front end makes them.
+    /// Each test uses ModuleIDs of its own, since all share one database.
     /// </summary>
-    public class ModuleJobsTests : IClassFixture<StandInFixture>
+    public class ModuleTests : IClassFixture<StandInFixture>
     {
         readonly Fenmero_Module facade = new Fenmero_Module();
         readonly RuleModule rule = new RuleModule();
